@@ -24,6 +24,8 @@ public class Loader : MonoBehaviour
             Instantiate(soundManager);
         if (LevelManager.instance == null)
             Instantiate(levelManager);
+        if (TutorialManager.instance == null)
+            Instantiate(menuManager);
         if (VFXManager.instance == null)
             Instantiate(vfxManager);
     }
