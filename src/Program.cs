@@ -75,7 +75,8 @@ public static class Program
         foreach (var row in rows)
         {
             Console.WriteLine($"y {row.Key:0.00}: " + string.Join("  ", row.OrderBy(b => b.transform.position.x).Select(b =>
-                b.name + (b.transform.childCount > 1 && b.transform.GetChild(1).gameObject.activeSelf ? " (glowing)" : "") + $" {b.transform.position.x:0.00}")));
+                b.name + (b.name == "Ball_Special" ? $"({b.GetComponent<SpriteRenderer>().sprite.name})" : "")
+                + (b.transform.childCount > 1 && b.transform.GetChild(1).gameObject.activeSelf ? " (glowing)" : "") + $" {b.transform.position.x:0.00}")));
         }
         var texts = UnityEngine.Object.FindObjectsOfType<Text>().Select(t => (t.name, t.text))
             .Concat(UnityEngine.Object.FindObjectsOfType<TMP_Text>().Select(t => (t.name, t.text)));

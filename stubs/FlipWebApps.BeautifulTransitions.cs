@@ -7,7 +7,7 @@ namespace FlipWebApps.BeautifulTransitions.Scripts.Transitions
 {
     public static class TransitionHelper
     {
-        public const int Frames = 25;
+        const int frames = 25;
 
         public static void TransitionOut(GameObject target, Action onComplete = null)
         {
@@ -23,7 +23,7 @@ namespace FlipWebApps.BeautifulTransitions.Scripts.Transitions
 
             System.Collections.IEnumerator Run(Action onComplete)
             {
-                for (int i = 0; i < Frames; i++)
+                for (int i = 0; i < frames; i++)
                 {
                     yield return null;
                 }

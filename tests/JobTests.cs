@@ -76,10 +76,7 @@ public class JobTests : Play
         int count = chain(ball).Count;
         Assert.True(count > 10 && count % 10 != 0, "the seeded board needs a chain past ten: " + count);
         tap(ball, .02f);
-        while (GM.instance.lives < 5)
-        {
-            Engine.Step();
-        }
+        stepUntil(() => GM.instance.lives == 5);
         Assert.NotNull(GameObject.Find("ExtraLife(Clone)"));
         Engine.Run(5);
         Assert.Equal(4 + count / 10, GM.instance.lives);
@@ -89,32 +86,32 @@ public class JobTests : Play
     public void anAchievementIsShownOncePaidAndSentThenAgainAfterFourteenLevels()
     {
         start();
+        clearColumn();
+        Engine.Run(.2f);
+        Assert.Equal("Moon Walk!\n+500 points!", text("ColumnAchiev"));
+        Assert.Equal(500, GM.instance.score);
+        Assert.Contains(Facebook.Unity.FB.Events, e => e.Contains("fb_description=Column achievement"));
+        LevelManager.instance.checkAchievement(normalBalls()[0].GetComponent<Ball>());
+        Assert.Equal(500, GM.instance.score);
+
+        foreach (int level in new[] { 1, 14 })
+        {
+            GM.instance.level = level;
+            clearLevel();
+            press("NextLevelButton");
+            clearColumn();
+        }
+        Assert.Equal(2, achievements().Count(a => a == "Column achievement"));
+    }
+
+    static void clearColumn()
+    {
         Ball ball = normalBalls()[0].GetComponent<Ball>();
         for (int row = 0; row < 7; row++)
         {
             clearCell(0, row);
         }
         LevelManager.instance.checkAchievement(ball);
-        Engine.Run(.2f);
-        Assert.Equal("Moon Walk!\n+500 points!", text("ColumnAchiev"));
-        Assert.Equal(500, GM.instance.score);
-        Assert.Contains(Facebook.Unity.FB.Events, e => e.Contains("fb_description=Column achievement"));
-        LevelManager.instance.checkAchievement(ball);
-        Assert.Equal(500, GM.instance.score);
-
-        clearLevel();
-        press("NextLevelButton");
-        GM.instance.level = 14;
-        clearLevel();
-        Assert.Equal(new[] { "Column achievement" }, achievements().Where(a => a == "Column achievement"));
-        press("NextLevelButton");
-        ball = normalBalls()[0].GetComponent<Ball>();
-        for (int row = 0; row < 7; row++)
-        {
-            clearCell(0, row);
-        }
-        LevelManager.instance.checkAchievement(ball);
-        Assert.Equal(2, achievements().Count(a => a == "Column achievement"));
     }
 
     [Fact]
@@ -137,7 +134,7 @@ public class JobTests : Play
     public void noMovesLeftWithCoinsOnTheBoardEndsTheGameAndSavesTheScore()
     {
         start();
-        while (GM.instance.lives > 0)
+        for (int move = 0; move < 20 && GM.instance.lives > 0; move++)
         {
             tap(mover(c => c.Count > 0 && c.Count < 10 && !c.Any(isCoin)));
         }
@@ -252,15 +249,9 @@ public class JobTests : Play
         GM.instance.lives = 2;
         GameObject ball = mover(c => c.Count > 0 && c.Count < 10 && !c.Any(isCoin));
         Engine.Tap(Camera.main.WorldToScreenPoint(ball.transform.position));
-        while (GameObject.Find("ScoreText(Clone)") == null)
-        {
-            Engine.Step();
-        }
+        stepUntil(() => GameObject.Find("ScoreText(Clone)") != null);
         Assert.Equal("10", text("Points"));
-        while (GM.instance.ballIsMoving)
-        {
-            Engine.Step();
-        }
+        stepUntil(() => !GM.instance.ballIsMoving);
         Assert.NotNull(GameObject.Find("LastMoveWarning(Clone)"));
         Engine.Run(3);
         Assert.Null(GameObject.Find("LastMoveWarning(Clone)"));

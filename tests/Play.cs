@@ -143,6 +143,16 @@ public abstract class Play
         return GM.instance.googleAnalytics.Events.Where(e => e.StartsWith(prefix)).Select(e => e.Substring(prefix.Length, e.LastIndexOf(' ') - prefix.Length)).ToList();
     }
 
+    /// <summary>Steps frames until done, for at most ten seconds.</summary>
+    protected static void stepUntil(Func<bool> done)
+    {
+        for (int frame = 0; frame < 500 && !done(); frame++)
+        {
+            Engine.Step();
+        }
+        Assert.True(done());
+    }
+
     protected static string[] heard(Action action)
     {
         TextWriter console = Console.Out;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
@@ -12,17 +13,37 @@ public class RuleTests : Play
     public void theTopTenKeepsTheTenHighestScoresHighestFirstAcrossStarts()
     {
         start();
-        foreach (int score in new[] { 50, 0, 30, 70, 10, 90, 20, 60, 40, 80, 100, 5 })
+        foreach (int score in new[] { 0, 50, 30, 70, 10, 90, 20, 60, 40, 80 })
         {
             FileHandler.writeScoreList(score);
         }
+        FileHandler.updateScoreTexts();
+        Assert.Equal("<mspace=3.2em>EMPTY", GM.instance.scoreLists[9].text);
+        FileHandler.writeScoreList(100);
+
         start(freshFolder: false);
-        FileHandler.writeScoreList(9);
+        FileHandler.writeScoreList(5);
+        FileHandler.updateScoreTexts();
+        Assert.Equal("<mspace=3.2em>10", GM.instance.scoreLists[9].text);
         FileHandler.writeScoreList(55);
         GM.instance.score = 55;
         FileHandler.updateScoreTexts();
         Assert.Equal(new[] { 100, 90, 80, 70, 60, 55, 50, 40, 30, 20 }.Select(s => "<mspace=3.2em>" + s), GM.instance.scoreLists.Select(t => t.text));
         Assert.Equal(Enumerable.Range(0, 10).Select(i => i == 5 ? "good_times_rainbow" : "good_times_regular"), GM.instance.scoreLists.Select(t => t.fontSharedMaterial.name));
+        Assert.Equal(10, ((List<Score>)typeof(FileHandler).GetField("scoreList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Count);
+    }
+
+    [System.Serializable]
+    class ForeignSettings : Settings
+    {
+        public ForeignSettings() : base(true, true)
+        {
+        }
+    }
+
+    [System.Serializable]
+    class ForeignScores : List<Score>
+    {
     }
 
     [Fact]
@@ -30,11 +51,11 @@ public class RuleTests : Play
     {
         start();
         FileHandler.writeScoreList(300);
-        foreach (string file in new[] { "scores.dat", "settings.dat" })
+        foreach ((string file, object saved) in new (string, object)[] { ("scores.dat", new ForeignScores { new Score("tag", 300) }), ("settings.dat", new ForeignSettings()) })
         {
             using (FileStream stream = File.Create(Path.Combine(folder, file)))
             {
-                new BinaryFormatter().Serialize(stream, new List<string> { "300" });
+                new BinaryFormatter().Serialize(stream, saved);
             }
         }
         start(freshFolder: false);
