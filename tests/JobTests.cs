@@ -128,6 +128,9 @@ public class JobTests : Play
         Assert.Null(GameObject.Find("ClearPanel"));
         Assert.Equal(3, balls("Special").Length);
         Assert.Equal(49, GameObject.FindGameObjectsWithTag("Ball").Length);
+
+        tap(mover(c => c.Count < 10 && !c.Any(isCoin)));
+        Assert.NotNull(GameObject.Find("GameOverPanel"));
     }
 
     [Fact]
