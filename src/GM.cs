@@ -252,8 +252,9 @@ public class GM : MonoBehaviour
             StartCoroutine(VFXManager.instance.screenTransition());
             Invoke("levelCleared", 0.9f);
         }
-        else if (lives == 0)
+        else if (lives <= 0)
         {
+            // A level cleared on its last move carries no moves on; its one move ends the game.
             gameOver();
         }
         else
