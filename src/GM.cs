@@ -145,9 +145,9 @@ public class GM : MonoBehaviour
     {
         foreach (GameObject ball in LevelManager.instance.instantiatedBalls)
         {
-            if (ball != null && ball.GetComponent<Ball>() != null)
+            Ball script = ball == null ? null : ball.GetComponent<Ball>();
+            if (script != null)
             {
-                Ball script = ball.GetComponent<Ball>();
                 float scale = ball.name.Contains("Special") ? LevelManager.instance.specialTargetScale : LevelManager.instance.targetScale;
                 script.growing = VFXManager.instance.pulseSize(ball, scale, .05f, .9f, script.growing);
             }
