@@ -256,6 +256,6 @@ public static class Scene
 
     static void button(string name, GameObject parent, Action clicked)
     {
-        make(name, parent, 0, 0, typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(clicked);
+        make(name, parent, 0, 0, typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => { SoundManager.instance.playButton(); clicked(); });
     }
 }

@@ -148,7 +148,7 @@ public class JobTests : Play
         Assert.Equal("good_times_rainbow", GM.instance.scoreLists[0].fontSharedMaterial.name);
         Assert.Equal("<mspace=3.2em>EMPTY", text("Score1"));
 
-        press("RestartButton");
+        Assert.Contains(heard(() => press("RestartButton")), line => line.StartsWith("sound: button plays button"));
         Assert.Null(GameObject.Find("GameOverPanel"));
         Assert.Equal(new[] { 5, 0, 1 }, new[] { GM.instance.lives, GM.instance.score, GM.instance.level });
         Assert.Equal(49, GameObject.FindGameObjectsWithTag("Ball").Length);
