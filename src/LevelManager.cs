@@ -587,9 +587,10 @@ public class LevelManager : MonoBehaviour
             for (int j = -size + 1; j < 1; j++)
             {
                 // Tries every top-left corner that keeps the last ball inside a size-by-size
-                // square; indices outside 0..48 less the square's span are skipped.
+                // square; indices outside 0..48 less the square's span, and corners whose square
+                // would run past the column's last row into the next column, are skipped.
                 var startingPoint = index + (i * 7) + j;
-                if (startingPoint < 0 || startingPoint > (48 - ((size - 1) * 7) - (size - 1))) {
+                if (startingPoint < 0 || startingPoint > (48 - ((size - 1) * 7) - (size - 1)) || startingPoint % 7 > 7 - size) {
                     continue;
                 }
                 var startingCoords = gridPositions[startingPoint];

@@ -153,6 +153,15 @@ public class RuleTests : Play
     {
         start();
         Ball ball = normalBalls()[0].GetComponent<Ball>();
+        foreach ((int column, int row) in new[] { (1, 5), (1, 6), (2, 5), (2, 6), (3, 5), (3, 6), (3, 0), (4, 0), (2, 0) })
+        {
+            clearCell(column, row);
+        }
+        LevelManager.instance.checkAchievement(ball);
+        Assert.DoesNotContain("3 by 3 square", achievements());
+
+        start();
+        ball = normalBalls()[0].GetComponent<Ball>();
         int cleared = 0;
         foreach (int size in new[] { 3, 4, 5, 6 })
         {
