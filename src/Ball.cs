@@ -316,8 +316,8 @@ public class Ball : MonoBehaviour
         return final;
     }
     /// <summary>
-    /// Fades to the lives colour over 20 steps of 0.015 s each; lerp stops at 0.95, so the last
-    /// shade falls just short of the target.
+    /// Fades to the lives colour over 21 steps of 0.015 s each; the last, at a lerp of 1, reaches
+    /// the target.
     /// </summary>
     public IEnumerator getBallColor()
     {
@@ -326,7 +326,7 @@ public class Ball : MonoBehaviour
         if (oldColor != newColor)
         {
             float lerp = 0;
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i <= 20; i++)
             {
                 try
                 {

@@ -47,16 +47,16 @@ public class SpotlightScript : MonoBehaviour
     void Update()
     {
         sway();
-        scaleCircle();
         colorChange();
-        // The circle only moves when the ray hits an object tagged Board; otherwise it keeps its
-        // last place.
+        // The circle only moves and scales when the ray hits an object tagged Board; otherwise it
+        // keeps its last place and size.
         rayHit = Physics2D.Raycast(gameObject.transform.position, gameObject.transform.forward);
 
         if (rayHit.collider != null && rayHit.collider.gameObject.tag == "Board")
         {
             circle.transform.position = rayHit.point;
             circle.transform.rotation = Quaternion.identity;
+            scaleCircle();
         }
     }
     public void resetSpotlight()

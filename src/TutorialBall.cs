@@ -193,6 +193,7 @@ public class TutorialBall : MonoBehaviour
         {
             // A z of -0.001 puts the moving ball just in front of the board balls.
             GetComponent<Transform>().position = new Vector3(ballTransform.position.x, ballTransform.position.y, -0.001f);
+            TutorialManager.instance.deletedCoords.Add(gameObject.transform.position);
         }
         else
         {
@@ -200,7 +201,6 @@ public class TutorialBall : MonoBehaviour
 
             GetComponent<Transform>().position = new Vector3(ot.x, ot.y, -0.001f);
         }
-        TutorialManager.instance.deletedCoords.Add(gameObject.transform.position);
 
         TutorialManager.instance.disableBallColliders();
         gameObject.GetComponent<SpriteRenderer>().sortingOrder = 2;
@@ -272,9 +272,9 @@ public class TutorialBall : MonoBehaviour
         if (colorLCur != colorLFinal)
         {
             float lerp = 0f;
-            // Twenty steps of 0.05 over about 0.4 seconds. The last step uses a lerp of 0.95, so
-            // the colour stops just short of the target.
-            for (int i = 0; i < 20; i++)
+            // Twenty-one steps of 0.05 over about 0.4 seconds; the last one, at a lerp of 1, reaches
+            // the target.
+            for (int i = 0; i <= 20; i++)
             {
                 try
                 {

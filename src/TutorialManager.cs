@@ -278,11 +278,11 @@ public class TutorialManager : MonoBehaviour {
 	IEnumerator giveTip () {
 
 		// The tip appears 2.5 s after the turn, and is skipped if the player has already started
-		// moving a ball.
+		// moving a ball or has launched the green one.
 		yield return new WaitForSeconds (2.5f);
 
 		//if the user is moving a ball by this time, break out (condition only needed if run for 2.5 waitForSeconds. See instance re: 99% of the time this condition won't happen)
-		if (GM.instance.ballIsMoving)
+		if (GM.instance.ballIsMoving || !GameObject.Find ("Ball_green_initial"))
 			yield break;
 
 		//cue the idle glow by calling glow(true) on the special ball

@@ -53,6 +53,7 @@ public class VFXManager : MonoBehaviour
         else if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         
         DontDestroyOnLoad(gameObject);
@@ -506,11 +507,8 @@ public class VFXManager : MonoBehaviour
         // Unity's overloaded null check also catches a child destroyed during the wait.
         if (textObj != null)
         {
-            StartCoroutine(fadeTextOut(textObj,.1f));
-
-            // Waiting 0.15 s outlasts the 0.1 s fade, so the text is gone before its clone is
-            // destroyed.
-            yield return new WaitForSeconds(.15f);
+            // The clone is destroyed only once the fade has ended.
+            yield return StartCoroutine(fadeTextOut(textObj,.1f));
         }
 
         Destroy(scoreTextClone);
@@ -618,7 +616,7 @@ public class VFXManager : MonoBehaviour
         Color helper = targetImage.color;
         for (int i = 0; i < 20; i++)
         {
-            helper.a -= .1f;
+            helper.a -= .05f;
             targetImage.color = helper;
             yield return new WaitForSeconds(duration / 20);
         }
