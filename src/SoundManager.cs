@@ -117,14 +117,14 @@ public class SoundManager : MonoBehaviour
         StartCoroutine(fadeMusic(false));
     }
     /// <summary>
-    /// The names are inverted: down=true raises the groovy volume and down=false lowers it. Twenty
-    /// steps of 0.02 change it by 0.4 over about 0.6 seconds.
+    /// up=true raises the groovy volume and up=false lowers it. Twenty steps of 0.02 change it by
+    /// 0.4 over about 0.6 seconds.
     /// </summary>
-    IEnumerator fadeMusic(bool down)
+    IEnumerator fadeMusic(bool up)
     {
         for (int i = 0; i < 20; i++)
         {
-            if (down)
+            if (up)
             {
                 groovyBackgroundMusic.volume += 0.02f;
             }
