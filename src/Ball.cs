@@ -176,8 +176,7 @@ public class Ball : MonoBehaviour
     public bool V3Equal(Vector3 a, Vector3 b)
     {
         // A squared distance below 0.05 counts as equal, which is about 0.22 units apart.
-        bool final = Vector3.SqrMagnitude(a - b) < 0.05;
-        return final;
+        return Vector3.SqrMagnitude(a - b) < 0.05;
     }
     public string getBallDirection()
     {

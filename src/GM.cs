@@ -342,6 +342,6 @@ public class GM : MonoBehaviour
         var achievementParameters = new Dictionary<string, object>();
         achievementParameters["fb_content_type"] = "achievement";
         achievementParameters["fb_description"] = name;
-        Facebook.Unity.FB.LogAppEvent("achievement", (float)instance.level, achievementParameters);
+        Facebook.Unity.FB.LogAppEvent("achievement", instance.level, achievementParameters);
     }
 }

@@ -439,7 +439,7 @@ public class TutorialManager : MonoBehaviour {
 
 		Facebook.Unity.FB.LogAppEvent (
 			"touch",
-			(float)specialTouched,
+			specialTouched,
 			tutAnalyticsCatPar
 		);
 
@@ -447,7 +447,7 @@ public class TutorialManager : MonoBehaviour {
 
 		Facebook.Unity.FB.LogAppEvent (
 			"touch",
-			(float)emptyTouched,
+			emptyTouched,
 			tutAnalyticsCatPar
 		);
 
@@ -455,7 +455,7 @@ public class TutorialManager : MonoBehaviour {
 
 		Facebook.Unity.FB.LogAppEvent (
 			"touch",
-			(float)initialTouched,
+			initialTouched,
 			tutAnalyticsCatPar
 		);
 
@@ -463,7 +463,7 @@ public class TutorialManager : MonoBehaviour {
 
 		Facebook.Unity.FB.LogAppEvent (
 			"timing",
-			(float)(firstSpecialTime - startTime) * 100,
+			(firstSpecialTime - startTime) * 100,
 			tutAnalyticsCatPar
 		);
 
@@ -471,7 +471,7 @@ public class TutorialManager : MonoBehaviour {
 
 		Facebook.Unity.FB.LogAppEvent (
 			"timing",
-			(float)(secondSpecialTime - startTime) * 100,
+			(secondSpecialTime - startTime) * 100,
 			tutAnalyticsCatPar
 		);
 	}

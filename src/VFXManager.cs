@@ -445,7 +445,7 @@ public class VFXManager : MonoBehaviour
 
         achievementEffectInstance.GetComponent<Canvas>().worldCamera = GM.instance.mainCamera.GetComponent<Camera>();
         textobj.name = name;
-        textobj.GetComponent<TextMeshPro>().text = message.ToString();
+        textobj.GetComponent<TextMeshPro>().text = message;
         Color helper = Color.white;
         float alpha = 0;
         // Twenty steps of 0.05 raise alpha to about 1. Each wait lasts at least one frame, so at
