@@ -149,16 +149,16 @@ public class LevelManager : MonoBehaviour
         {
             yield return new WaitForSecondsRealtime(spawnInterval);
             GameObject ballChoice = ballArray[Random.Range(0, ballArray.Length)]; //nuber from 0 to array length
-            GameObject instance = Instantiate(ballChoice, positions[i], Quaternion.identity); //randomised position in levels space
+            GameObject newBall = Instantiate(ballChoice, positions[i], Quaternion.identity); //randomised position in levels space
             if (!ballArray[0].name.Contains("Special"))
             {
-                instance.transform.localScale = new Vector3(targetScale, targetScale, 0); //set scale to sceenspace
+                newBall.transform.localScale = new Vector3(targetScale, targetScale, 0); //set scale to sceenspace
             }
             else
             {
-                instance.transform.localScale = new Vector3(specialTargetScale, specialTargetScale, 0); //set scale to sceenspace
+                newBall.transform.localScale = new Vector3(specialTargetScale, specialTargetScale, 0); //set scale to sceenspace
             }
-            instance.transform.SetParent(ballHolder); //set parent for animation
+            newBall.transform.SetParent(ballHolder); //set parent for animation
         }
         // Each finished group bumps the counter; prepareFinished waits for it to reach 3.
         ballPlacementIterator++;
@@ -350,9 +350,9 @@ public class LevelManager : MonoBehaviour
         for (int i = 0; i < deletedCoords.Count; i++)
         {
             GameObject ball = balls[Random.Range(0, balls.Length)];
-            GameObject instance = Instantiate(ball, deletedCoords[i], Quaternion.identity); //randomised position in levels space
-            instance.transform.localScale = new Vector3(targetScale, targetScale, 0); //set scale to sceenspace
-            instance.transform.SetParent(ballHolder); //set parent for animation
+            GameObject newBall = Instantiate(ball, deletedCoords[i], Quaternion.identity); //randomised position in levels space
+            newBall.transform.localScale = new Vector3(targetScale, targetScale, 0); //set scale to sceenspace
+            newBall.transform.SetParent(ballHolder); //set parent for animation
         }
         //get all balls and reset deleted balls data
         getAllBalls();
